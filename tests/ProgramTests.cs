@@ -1,11 +1,58 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using Xunit;
 
 namespace RegCClient.Tests
 {
-    public class ProgramTests
+    /// <summary>
+    /// Starts the MFD's stand-in (stubs/mfd.py) on a free port, in a folder that holds the registration files.
+    /// </summary>
+    public class MfdFixture : IDisposable
     {
+        public readonly string Host;
+        private readonly Process stub;
+
+        public MfdFixture()
+        {
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(root, "stubs")))
+            {
+                root = Path.GetDirectoryName(root.TrimEnd('/'));
+            }
+            string folder = Path.Combine(Path.GetTempPath(), "RegCClientTests" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            foreach (string file in new[] { "Registration.xml", "Eip_Reg.xml" })
+            {
+                File.Copy(Path.Combine(root, "examples", file), Path.Combine(folder, file));
+            }
+            File.WriteAllText(Path.Combine(folder, "NoName.xml"), "<Settings><Registration><Url>https://a</Url></Registration><BrowserType>Default</BrowserType></Settings>");
+            File.WriteAllText(Path.Combine(folder, "NotRegistered.xml"), "<Settings><Registration><Name>Never Added</Name></Registration><BrowserType>Default</BrowserType></Settings>");
+            Directory.SetCurrentDirectory(folder);
+
+            stub = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(root, "stubs", "mfd.py") + "\" 0 admin secret")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            });
+            Host = "127.0.0.1:" + stub.StandardOutput.ReadLine();
+        }
+
+        public void Dispose()
+        {
+            stub.Kill();
+        }
+    }
+
+    public class ProgramTests : IClassFixture<MfdFixture>
+    {
+        private readonly string host;
+
+        public ProgramTests(MfdFixture mfd)
+        {
+            host = mfd.Host;
+        }
+
         private static string Run(params string[] args)
         {
             StringWriter output = new StringWriter();
@@ -20,6 +67,11 @@ namespace RegCClient.Tests
                 Console.SetOut(console);
             }
             return output.ToString();
+        }
+
+        private string Mfd(string operation, string file = null)
+        {
+            return file == null ? Run(host, "admin", "secret", operation) : Run(host, "admin", "secret", operation, file);
         }
 
         [Fact]
@@ -44,6 +96,50 @@ namespace RegCClient.Tests
             string output = Run("127.0.0.1:1", "admin", "x", "list");
             Assert.Contains("Error: MFD is not reachable", output);
             Assert.DoesNotContain("Registered applications", output);
+        }
+
+        [Fact]
+        public void ConnectPrintsInterfaceVersion()
+        {
+            Assert.Contains("Info: Registration Web Service Version is:1.0.0", Mfd("list"));
+        }
+
+        [Fact]
+        public void AddCurrentFormatThenListShowsIt()
+        {
+            Assert.DoesNotContain("Error", Mfd("add", "Registration.xml"));
+            Assert.Contains("\nScan To Archive\n", Mfd("list").Replace("\r", ""));
+        }
+
+        [Fact]
+        public void AddOldFormatThenListShowsIt()
+        {
+            Assert.DoesNotContain("Error", Mfd("add", "Eip_Reg.xml"));
+            Assert.Contains("\nPrint From Web\n", Mfd("list").Replace("\r", ""));
+        }
+
+        [Fact]
+        public void DeleteThenListNoLongerShowsIt()
+        {
+            Mfd("add", "Eip_Reg.xml");
+            Assert.DoesNotContain("Error", Mfd("delete", "Eip_Reg.xml"));
+            Assert.DoesNotContain("Print From Web", Mfd("list"));
+        }
+
+        [Theory]
+        [InlineData("delete", "NotRegistered.xml", "Error: Get Registration Failed")]
+        [InlineData("add", "Missing.xml", "Missing.xml Not Found!")]
+        [InlineData("add", "NoName.xml", "Error: Add registration failed")]
+        [InlineData("frobnicate", null, "Warning: Operation is not successful.")]
+        public void ErrorPathsSayWhatFailed(string operation, string file, string expected)
+        {
+            Assert.Contains(expected, Mfd(operation, file));
+        }
+
+        [Fact]
+        public void WrongPasswordIsNotReachable()
+        {
+            Assert.Contains("Error: MFD is not reachable", Run(host, "admin", "wrong", "list"));
         }
     }
 }
