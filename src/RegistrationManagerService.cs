@@ -73,7 +73,6 @@ namespace RegCClient.RegistrationManagerService
     [XmlType(Namespace = RegistrationManager.Namespace)]
     public partial class GetRegistrationResponse
     {
-        public Registration registration;
         public string checksum;
     }
 
