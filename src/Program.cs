@@ -47,8 +47,8 @@ namespace RegCClient
             {
              path = path.Substring(0, path.Length - @"\bin\Release".Length);   
             }
-            // Since SSL Validation is taking care
-            // So Self-signed certificate will be bypassed
+            // SSLCheck refuses a certificate that this machine does not trust
+            // So a self-signed certificate of the MFD must be added to the trusted ones first
             ServicePointManager.ServerCertificateValidationCallback += SSLCheck;
 
             RegistrationHelper regServiceClient = new RegistrationHelper(args[0], 
@@ -416,29 +416,29 @@ namespace RegCClient
                                      System.Net.Security.SslPolicyErrors sslPolicyErrors)
         {
              
-            // This is an example.  Since the target for this sample is a device with a self-signed
-            // certificate we have to except that problem.  To fix that problem here we will just
-            // return true and ignore the certificate problem.
+            // The target is a device with a self-signed certificate: that certificate must be
+            // added to this machine's trusted ones, and any certificate problem refuses the
+            // connection, so that no other host is sent the credentials.
 
-            //Ignore the self cert problem
+            //Refuse the self cert problem
             if ((sslPolicyErrors & System.Net.Security.SslPolicyErrors.RemoteCertificateChainErrors) == System.Net.Security.SslPolicyErrors.RemoteCertificateChainErrors)
             {
-                // return true will take care for self-signed certificate
-                Console.WriteLine("Info: Untrusted Certificate Authority ignored\n");
-                Console.WriteLine("Un-trusted Certificate Authority ignored\n");
-                return true;
+                // return false will refuse an untrusted (e.g. self-signed) certificate
+                Console.WriteLine("Info: Untrusted Certificate Authority refused\n");
+                Console.WriteLine("Un-trusted Certificate Authority refused\n");
+                return false;
             }
             else if ((sslPolicyErrors & System.Net.Security.SslPolicyErrors.RemoteCertificateNameMismatch) == System.Net.Security.SslPolicyErrors.RemoteCertificateNameMismatch)
             {
-                // return true will take care for Name errors with certificate
-                Console.WriteLine("Info: Certificate Name error ignored\n");
-                return true;
+                // return false will refuse Name errors with certificate
+                Console.WriteLine("Info: Certificate Name error refused\n");
+                return false;
             }
             else if ((sslPolicyErrors & System.Net.Security.SslPolicyErrors.RemoteCertificateNotAvailable) == System.Net.Security.SslPolicyErrors.RemoteCertificateNotAvailable)
             {
-                // return true will take care for not available certificate         
-                Console.WriteLine("Info: Expired Certificate ignored\n");
-                return true;
+                // return false will refuse a not available certificate         
+                Console.WriteLine("Info: Expired Certificate refused\n");
+                return false;
             }
 
             return true;

@@ -3,8 +3,8 @@
 
 Serves the operations of src/RegistrationManagerService.cs over HTTPS on 127.0.0.1 with a
 self-signed certificate made at start, checks HTTP Basic credentials and keeps the
-registrations in memory by Name.  Usage: mfd.py PORT USERNAME PASSWORD (PORT 0: a free one;
-it prints the port it listens on)."""
+registrations in memory by Name.  Usage: mfd.py PORT USERNAME PASSWORD CERTFILE (PORT 0: a free
+one; it prints the port it listens on).  It writes its certificate, for 127.0.0.1, to CERTFILE."""
 import base64, hashlib, http.server, os, ssl, subprocess, sys, tempfile
 import xml.etree.ElementTree as ET
 from xml.sax.saxutils import escape
@@ -95,12 +95,11 @@ class Handler(http.server.BaseHTTPRequestHandler):
 
 
 if __name__ == "__main__":
-    port, username, password = int(sys.argv[1]), sys.argv[2], sys.argv[3]
+    port, username, password, cert = int(sys.argv[1]), sys.argv[2], sys.argv[3], sys.argv[4]
     CREDENTIALS = base64.b64encode(("%s:%s" % (username, password)).encode()).decode()
-    folder = tempfile.mkdtemp()
-    cert, key = os.path.join(folder, "cert.pem"), os.path.join(folder, "key.pem")
-    subprocess.run(["openssl", "req", "-x509", "-newkey", "rsa:2048", "-nodes", "-days", "1", "-subj", "/CN=MFD",
-                    "-keyout", key, "-out", cert], check=True, capture_output=True)
+    key = os.path.join(tempfile.mkdtemp(), "key.pem")
+    subprocess.run(["openssl", "req", "-x509", "-newkey", "rsa:2048", "-nodes", "-days", "1", "-subj", "/CN=127.0.0.1",
+                    "-addext", "subjectAltName=IP:127.0.0.1", "-keyout", key, "-out", cert], check=True, capture_output=True)
     context = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
     context.load_cert_chain(cert, key)
     server = http.server.HTTPServer(("127.0.0.1", port), Handler)

@@ -6,12 +6,13 @@ using Xunit;
 namespace RegCClient.Tests
 {
     /// <summary>
-    /// Starts the MFD's stand-in (stubs/mfd.py) on a free port, in a folder that holds the registration files.
+    /// Starts the MFD's stand-in (stubs/mfd.py) on a free port, in a folder that holds the registration files,
+    /// and trusts its certificate in that folder's own Mono store; a second stand-in's certificate stays untrusted.
     /// </summary>
     public class MfdFixture : IDisposable
     {
-        public readonly string Host;
-        private readonly Process stub;
+        public readonly string Host, UntrustedHost;
+        private readonly Process stub, untrustedStub;
 
         public MfdFixture()
         {
@@ -29,28 +30,39 @@ namespace RegCClient.Tests
             File.WriteAllText(Path.Combine(folder, "NoName.xml"), "<Settings><Registration><Url>https://a</Url></Registration><BrowserType>Default</BrowserType></Settings>");
             File.WriteAllText(Path.Combine(folder, "NotRegistered.xml"), "<Settings><Registration><Name>Never Added</Name></Registration><BrowserType>Default</BrowserType></Settings>");
             Directory.SetCurrentDirectory(folder);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
 
-            stub = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(root, "stubs", "mfd.py") + "\" 0 admin secret")
+            stub = Start(root, "mfd.pem", out Host);
+            untrustedStub = Start(root, "other.pem", out UntrustedHost);
+            Process.Start("cert-sync", "--quiet --user mfd.pem").WaitForExit();
+        }
+
+        private static Process Start(string root, string cert, out string host)
+        {
+            Process process = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(root, "stubs", "mfd.py") + "\" 0 admin secret " + cert)
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true
             });
-            Host = "127.0.0.1:" + stub.StandardOutput.ReadLine();
+            host = "127.0.0.1:" + process.StandardOutput.ReadLine();
+            return process;
         }
 
         public void Dispose()
         {
             stub.Kill();
+            untrustedStub.Kill();
         }
     }
 
     public class ProgramTests : IClassFixture<MfdFixture>
     {
-        private readonly string host;
+        private readonly string host, untrustedHost;
 
         public ProgramTests(MfdFixture mfd)
         {
             host = mfd.Host;
+            untrustedHost = mfd.UntrustedHost;
         }
 
         private static string Run(params string[] args)
@@ -140,6 +152,13 @@ namespace RegCClient.Tests
         public void WrongPasswordIsNotReachable()
         {
             Assert.Contains("Error: MFD is not reachable", Run(host, "admin", "wrong", "list"));
+        }
+
+        [Fact]
+        public void UntrustedOrMisnamedCertificateIsNotReachable()
+        {
+            Assert.Contains("Error: MFD is not reachable", Run(untrustedHost, "admin", "secret", "list"));
+            Assert.Contains("Error: MFD is not reachable", Run(host.Replace("127.0.0.1", "localhost"), "admin", "secret", "list"));
         }
     }
 }
