@@ -40,12 +40,12 @@ namespace RegCClient
             // checking whether application is in net or on device
             if (path.IndexOf(@"\bin\Debug")>0)
             {
-             path = path.Substring(0, path.Length - @"\bin\Debug".Length);   
+             path = path.Substring(0, path.IndexOf(@"\bin\Debug"));   
             }
          // checking whether application is in net or on device
             else if (path.IndexOf(@"\bin\Release")>0)
             {
-             path = path.Substring(0, path.Length - @"\bin\Release".Length);   
+             path = path.Substring(0, path.IndexOf(@"\bin\Release"));   
             }
             // SSLCheck refuses a certificate that this machine does not trust
             // So a self-signed certificate of the MFD must be added to the trusted ones first
@@ -340,8 +340,8 @@ namespace RegCClient
             catch (Exception)
             {
                 // any problem reading the file
-                // pass back a blank string
-                return "";
+                // is passed on to the caller
+                throw;
             }
 
         }
