@@ -173,7 +173,7 @@ namespace RegCClient
                         }
                         foreach (ListRegistrationsResponseElement item in items)
                         {
-                            Console.WriteLine((item.name));
+                            Console.WriteLine(item.name);
                         }
                     }
                     catch (Exception ex)
@@ -283,7 +283,6 @@ namespace RegCClient
 
             bool IsSuccessful = false;
             Eip_Reg regFile = null;
-            FileStream fs = null;
 
             try
             {
@@ -308,12 +307,6 @@ namespace RegCClient
             }
             catch
             {}
-            
-            //close the file
-            if (fs != null)
-            {
-                fs.Close();
-            }
 
             return IsSuccessful;
              
